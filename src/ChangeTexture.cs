@@ -1,0 +1,10 @@
+using UnityEngine;
+using ArmyPro;
+
+public class ChangeTexture : MonoBehaviour
+{
+    
+    void Start()
+    {
+    }
+}
