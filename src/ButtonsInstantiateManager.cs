@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using ArmyAnimator;
 using PathologicalGames;
 using System;
 using UnityEngine.UI;

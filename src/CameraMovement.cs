@@ -168,11 +168,11 @@ public class CameraMovement : MonoBehaviour
 
     public void CameraShake()
     {
-        
+        shaketrue = true;
     }
 
     public void CameraShakeMelee()
     {
-        
+        shaketrueMelee = true;
     }
 }

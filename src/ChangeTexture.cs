@@ -1,5 +1,4 @@
 using UnityEngine;
-using ArmyPro;
 
 public class ChangeTexture : MonoBehaviour
 {

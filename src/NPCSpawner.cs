@@ -189,7 +189,14 @@ public class NPCSpawner : MonoBehaviour
                 // cell passed over while the button is held gets the same action.
                 if (Input.GetMouseButtonDown(0))
                 {
-                    if (hit.collider.gameObject.GetComponent<CellInfo>())
+                    // On one plane a press removes the unit it lands on, or places one on a free
+                    // spot of the team's plane.
+                    if (Placing == PlacingType.OnePlane)
+                    {
+                        OnPlaneRemoval(hit);
+                        OnPlanePlacing(hit);
+                    }
+                    else if (hit.collider.gameObject.GetComponent<CellInfo>())
                     {
                         if (!hit.collider.gameObject.GetComponent<CellInfo>().GetBoolOccupied())
                         {
@@ -265,7 +272,7 @@ public class NPCSpawner : MonoBehaviour
                 hit.collider.gameObject.GetComponent<CellInfo>().SetBoolOccupied(true);
                 hit.collider.gameObject.GetComponent<CellInfo>().SetObjectOccupied(Character);
                 Character.transform.SetParent(TeamAObjects);
-                    if (Character.GetComponent<NPCBehaviourType>().Type == NPCTypes.AirWithContinueFire && Character.GetComponent<NPCBehaviourType>().Type == NPCTypes.AirWithStaticFire)
+                    if (Character.GetComponent<NPCBehaviourType>().Type == NPCTypes.AirWithContinueFire || Character.GetComponent<NPCBehaviourType>().Type == NPCTypes.AirWithStaticFire)
                     {
                         Character.transform.position = new Vector3(Character.transform.position.x, Character.transform.position.y + 8, Character.transform.position.z);
                         Character.GetComponent<Rigidbody>().useGravity = false;
@@ -315,7 +322,7 @@ public class NPCSpawner : MonoBehaviour
                     hit.collider.gameObject.GetComponent<CellInfo>().SetBoolOccupied(true);
                     hit.collider.gameObject.GetComponent<CellInfo>().SetObjectOccupied(Character);
                     Character.transform.SetParent(TeamBObjects);
-                        if (Character.GetComponent<NPCBehaviourType>().Type == NPCTypes.AirWithContinueFire && Character.GetComponent<NPCBehaviourType>().Type == NPCTypes.AirWithStaticFire)
+                        if (Character.GetComponent<NPCBehaviourType>().Type == NPCTypes.AirWithContinueFire || Character.GetComponent<NPCBehaviourType>().Type == NPCTypes.AirWithStaticFire)
                         {
                             Character.transform.position = new Vector3(Character.transform.position.x, Character.transform.position.y + 8, Character.transform.position.z);
                             Character.GetComponent<Rigidbody>().useGravity = false;
@@ -418,7 +425,7 @@ public class NPCSpawner : MonoBehaviour
 
                 Character.transform.SetParent(TeamAObjects);
                 Character.transform.position = new Vector3(Character.transform.position.x, Character.transform.position.y + 1.5f, Character.transform.position.z);
-                if (Character.GetComponent<NPCBehaviourType>().Type == NPCTypes.AirWithContinueFire && Character.GetComponent<NPCBehaviourType>().Type == NPCTypes.AirWithStaticFire)
+                if (Character.GetComponent<NPCBehaviourType>().Type == NPCTypes.AirWithContinueFire || Character.GetComponent<NPCBehaviourType>().Type == NPCTypes.AirWithStaticFire)
                 {
                     Character.transform.position = new Vector3(Character.transform.position.x, Character.transform.position.y + 8, Character.transform.position.z);
                 }
@@ -454,7 +461,7 @@ public class NPCSpawner : MonoBehaviour
                 var Character = Instantiate(GameManager.Instance.Prefab_to_Instantiate, hit.point, Quaternion.Euler(new Vector3(0, 0, 0)));
                 Character.transform.SetParent(TeamBObjects);
                 Character.transform.position = new Vector3(Character.transform.position.x, Character.transform.position.y + 1.5f, Character.transform.position.z);
-                if (Character.GetComponent<NPCBehaviourType>().Type == NPCTypes.AirWithContinueFire && Character.GetComponent<NPCBehaviourType>().Type == NPCTypes.AirWithStaticFire)
+                if (Character.GetComponent<NPCBehaviourType>().Type == NPCTypes.AirWithContinueFire || Character.GetComponent<NPCBehaviourType>().Type == NPCTypes.AirWithStaticFire)
                 {
                     Character.transform.position = new Vector3(Character.transform.position.x, Character.transform.position.y + 8, Character.transform.position.z);
                 }
