@@ -30,7 +30,6 @@ using static Build;
  *   "SandboxModeTeamA"; beside it "Specification" (ShowSpecificationOfArmyMan), "Tutorial" (GameTutorial),
  *   "Pause" (inactive; ActiveDeactiveObjects with "PausePanel"), "PlacementControls", "BattleControls".
  *   Units placed during play go under "TeamAObjects"/"TeamBObjects" and are named after their character.
- *   Scenes.ScreenPoint(world) gives the screen point to press for a cell.
  */
 public static class Scenes
 {
@@ -53,21 +52,6 @@ public static class Scenes
         Prefabs.Make();
         EngineHost.RegisterScene(0, MenuScene.Build);
         EngineHost.RegisterScene(1, BattleScene.Build);
-    }
-
-    /// <summary>Where a world point shows on the screen through Camera.main (for pressing on a cell).</summary>
-    public static Vector3 ScreenPoint(Vector3 world)
-    {
-        Camera cam = Camera.main;
-        Vector3 local = Quaternion.Inverse(cam.transform.rotation) * (world - cam.transform.position);
-        float w = Screen.width, h = Screen.height;
-        if (cam.orthographic)
-        {
-            float s = h / 2 / cam.orthographicSize;
-            return new Vector3(w / 2 + local.x * s, h / 2 + local.y * s, local.z);
-        }
-        float tan = System.MathF.Tan(cam.fieldOfView * 0.5f * Mathf.Deg2Rad);
-        return new Vector3(w / 2 * (1 + local.x / (local.z * tan * w / h)), h / 2 * (1 + local.y / (local.z * tan)), local.z);
     }
 }
 

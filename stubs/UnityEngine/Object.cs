@@ -183,11 +183,17 @@ namespace UnityEngine
         }
     }
 
+    public class MissingReferenceException : System.Exception
+    {
+        public MissingReferenceException(string type) : base("The object of type '" + type + "' has been destroyed but you are still trying to access it.") { }
+    }
+
     public class Component : Object
     {
         internal GameObject go;
-        public GameObject gameObject => go;
-        public Transform transform => go.transform;
+        // As in Unity, a destroyed component's gameObject and transform can no longer be reached.
+        public GameObject gameObject => destroyed ? throw new MissingReferenceException(GetType().Name) : go;
+        public Transform transform => gameObject.transform;
         public override string name { get => go.name; set => go.name = value; }
         public string tag { get => go.tag; set => go.tag = value; }
         public bool CompareTag(string tag) => go.CompareTag(tag);
