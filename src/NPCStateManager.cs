@@ -462,6 +462,8 @@ public class NPCStateManager : MonoBehaviour
         Destroy(behaviourType, 2f);
         Destroy(npcevent);
         StopAllCoroutines();
+        // As in NPCDead, the FSM stops ticking, so the death runs once.
+        isStarted = false;
         Destroy(StateManager, 2f);
 
         Destroy(GetComponent<CapsuleCollider>());
