@@ -57,6 +57,7 @@ public static class BattleScene
         movement.xMinLimit = -20; movement.xMaxLimit = 20;
         movement.yMinLimit = 4; movement.yMaxLimit = 40;
         movement.zMinLimit = -40; movement.zMaxLimit = 20;
+        movement.shakeDuration = movement.shakeDurationMelee = 0.5f;
         movement.enabled = false;
 
         var gridA = Grid("GridA", "TeamA", GridAPosition);

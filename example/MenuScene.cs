@@ -28,6 +28,7 @@ public static class MenuScene
         movement.xMinLimit = -20; movement.xMaxLimit = 20;
         movement.yMinLimit = 4; movement.yMaxLimit = 30;
         movement.zMinLimit = -30; movement.zMaxLimit = 10;
+        movement.shakeDuration = movement.shakeDurationMelee = 0.5f;
         movement.enabled = false;   // kept for CameraShake's Instance
 
         var m = Common.Manager(pool, hud, canvas, camera, controls);

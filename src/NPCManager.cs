@@ -416,8 +416,8 @@ public class NPCManager : MonoBehaviour
             {
 
                 GameManager.Instance.Prefab_to_Instantiate = null;
-                GameManager.Instance.TaskComplete();
                 SaveData.Instance.Gems += 10;
+                GameManager.Instance.TaskComplete();
 
                 ActivateActionCam(trans.transform);
 
