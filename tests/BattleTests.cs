@@ -112,9 +112,11 @@ public class BattleTests : SceneTest
         var bodies = units.ToDictionary(u => u, u => u.transform);
         var seen = units.ToDictionary(u => u, u => new List<NPCStates>());
 
+        Assert.NotNull(GameObject.Find("PlacingUI"));
         Play();
         Assert.True(GameManager.Instance.BattleStarted);
         Assert.False(m.GridA.activeSelf || m.GridB.activeSelf);
+        Assert.Null(GameObject.Find("PlacingUI"));
         Assert.True(m.CamMove.enabled && !m.Cam.enabled);
         var lastDead = new List<NPCBehaviour>();
         for (int f = 0; f < 2500 && m.TeamACount > 0 && m.TeamBCount > 0; f++)
@@ -327,6 +329,12 @@ public class BattleTests : SceneTest
             shaken = shaking && (movement.transform.localPosition - at).magnitude > 0.05f;
         }
         Assert.True(shaken);
+
+        // The melee shake starts from its own call the same way, and ends by itself.
+        movement.CameraShakeMelee();
+        Assert.True(movement.shaketrueMelee);
+        EngineHost.Seconds(1f);
+        Assert.False(movement.shaketrueMelee);
     }
 
     [Fact]

@@ -1,13 +1,12 @@
 // Stand-in for the Unity engine: navigation agents that walk straight over the ground, with no obstacles.
 namespace UnityEngine.AI
 {
-    public enum NavMeshPathStatus { PathComplete, PathPartial, PathInvalid }
+    public enum NavMeshPathStatus { PathComplete, PathInvalid }
 
     public class NavMeshPath
     {
         internal Vector3[] points = new Vector3[0];
         public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
-        public Vector3[] corners => (Vector3[])points.Clone();
     }
 
     public class NavMeshObstacle : Behaviour { }
@@ -18,12 +17,6 @@ namespace UnityEngine.AI
         bool hasPath;
 
         public float speed { get; set; } = 3.5f;
-
-        public Vector3 destination
-        {
-            get => hasPath ? dest : transform.position;
-            set => SetDestination(value);
-        }
 
         // A copy of the current path: straight from the agent to its destination.
         public NavMeshPath path

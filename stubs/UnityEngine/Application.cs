@@ -8,7 +8,7 @@ using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine
 {
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
@@ -46,7 +46,6 @@ namespace UnityEngine
         internal static bool inFixed;
 
         public static float deltaTime => inFixed ? fixedDeltaTime : dt;
-        public static float unscaledDeltaTime => udt;
         public static float time => (float)now;
         public static float timeScale { get; set; } = 1;
         public static float fixedDeltaTime { get; set; } = 0.02f;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+    public enum ForceMode { Force = 0, Impulse = 1, Acceleration = 5 }
 
     public class Collider : Component
     {
@@ -136,18 +136,15 @@ namespace UnityEngine
 
     public class Collision
     {
-        internal Collision(Collider other, Rigidbody body) { collider = other; rigidbody = body; }
+        internal Collision(Collider other) { collider = other; }
         public Collider collider { get; }
-        public Rigidbody rigidbody { get; }
         public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
     }
 
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
         public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
         public Rigidbody rigidbody => collider ? collider.Body : null;
         public Transform transform => rigidbody ? rigidbody.transform : collider ? collider.transform : null;
     }
@@ -158,12 +155,10 @@ namespace UnityEngine
         internal static readonly string[] names = new string[32];
         int mask;
 
-        public int value { get => mask; set => mask = value; }
         public static implicit operator int(LayerMask m) => m.mask;
         public static implicit operator LayerMask(int i) => new LayerMask { mask = i };
 
         public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName);
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? names[layer] ?? "" : "";
 
         internal static void ResetNames()
         {
@@ -197,7 +192,7 @@ namespace UnityEngine
                 if (((1 << c.go.layer) & layerMask) == 0 || !Slab(ray, c.bounds, out float t) || t > best) continue;
                 best = t;
                 found = true;
-                hitInfo = new RaycastHit { collider = c, distance = t, point = ray.GetPoint(t) };
+                hitInfo = new RaycastHit { collider = c, point = ray.GetPoint(t) };
             }
             return found;
         }
@@ -246,8 +241,8 @@ namespace UnityEngine
                     }
                     else if ((a && !a.isKinematic) || (b && !b.isKinematic))
                     {
-                        Send(ci, "OnCollisionEnter", new Collision(cj, b));
-                        Send(cj, "OnCollisionEnter", new Collision(ci, a));
+                        Send(ci, "OnCollisionEnter", new Collision(cj));
+                        Send(cj, "OnCollisionEnter", new Collision(ci));
                     }
                 }
             touching = now;

@@ -103,7 +103,6 @@ namespace UnityEngine
         string state = "";
         public float speed { get; set; } = 1;
         public void Play(string stateName) => state = stateName;
-        public void CrossFade(string stateName, float normalizedTransitionDuration) => state = stateName;
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo(state);
     }
 
