@@ -200,7 +200,7 @@ static class Prefabs
         var root = EngineHost.Prefab(s.Name + (a ? "_A" : "_B"));
         root.layer = a ? Scenes.TeamALayer : Scenes.TeamBLayer;
 
-        var setter = root.AddComponent<AttributesSetter>();
+        root.AddComponent<AttributesSetter>();   // first, so its Start runs before NPCStateManager's
         var npc = root.AddComponent<NPCBehaviour>();
         root.AddComponent<NavMeshAgent>();
         root.AddComponent<NavMeshObstacle>();
@@ -224,14 +224,6 @@ static class Prefabs
         root.Get<AudioSource>().clip = Shot;
 
         var level = Level(s, 0);
-        setter.Team = team;
-        setter.characterID = id;
-        setter.att = new AttributesSetter.Attributes
-        {
-            Health = level.Health, AttackRange = level.AttackRange, AttackDelay = level.AttackDelay,
-            Damage = level.Damage, MoveTorque = level.Speed,
-        };
-
         npc.Team = team;
         npc.CharacterId = id;
         npc.Health = level.Health;
