@@ -151,7 +151,7 @@ static class Prefabs
         AttackDelay = System.MathF.Round(s.Delay * (10 - up)) / 10f,
         Speed = Mathf.Min(6, s.Speed + 0.5f * up),
         CoinsPrice = s.Price + s.Price / 5 * up,
-        GemsPrice = up * 30,
+        GemsPrice = up * 10,
     };
 
     /// <summary>A pooled bullet: pushed by NPCWeapon with an impulse (mass 1, so speed = ProjectileSpeed).</summary>

@@ -44,6 +44,9 @@ public static class Scenes
     /// <summary>Layer names, the store's products, the prefabs, and scenes 0 (main menu) and 1 (battle).</summary>
     public static void Register()
     {
+        // Project settings: a fixed frame step and a seeded Random, so runs repeat. (Tags need no list in the stand-in.)
+        EngineHost.FrameTime = Time.fixedDeltaTime = 0.02f;
+        Random.InitState(0);
         EngineHost.SetLayerName(GroundLayer, "Ground");
         EngineHost.SetLayerName(TeamALayer, CollisionTypes.TeamA.ToString());
         EngineHost.SetLayerName(TeamBLayer, CollisionTypes.TeamB.ToString());
@@ -52,6 +55,16 @@ public static class Scenes
         Prefabs.Make();
         EngineHost.RegisterScene(0, MenuScene.Build);
         EngineHost.RegisterScene(1, BattleScene.Build);
+    }
+
+    /// <summary>Where a world point shows on the screen through Camera.main (where a player presses to hit it).</summary>
+    public static Vector3 ScreenPoint(Vector3 world)
+    {
+        Camera cam = Camera.main;
+        Vector3 local = Quaternion.Inverse(cam.transform.rotation) * (world - cam.transform.position);
+        float w = Screen.width, h = Screen.height;
+        float tan = System.MathF.Tan(cam.fieldOfView * 0.5f * Mathf.Deg2Rad);
+        return new Vector3(w / 2 * (1 + local.x / (local.z * tan * w / h)), h / 2 * (1 + local.y / (local.z * tan)), local.z);
     }
 }
 

@@ -104,7 +104,7 @@ public class MenuTests : SceneTest
     public void TeamGemsAndUpgradesSurviveARestart()
     {
         EngineHost.LoadScene(0);
-        SaveData.Instance.Gems = 100;
+        SaveData.Instance.Gems = 40;
         EngineHost.Frame();
         EngineHost.Click(Find<Button>("MobButton"));
         EngineHost.Click(Row(0));
@@ -124,7 +124,7 @@ public class MenuTests : SceneTest
         UpgradeInfo info = UpgradeCharacters.Instance.Info[0];
         Assert.Equal("150", info.Health.text);
         Assert.Equal(GameMeta.GetCharacterMeta(0, 2).IconTeamB, info.Icon.sprite);
-        Assert.Equal("30", Label(Row(1)));
+        Assert.Equal("10", Label(Row(1)));
 
         EngineHost.LoadScene(0);
         EngineHost.Frame();
@@ -152,24 +152,24 @@ public class MenuTests : SceneTest
     public void UpgradeIsBoughtTwiceThenRefusedForWantOfGems()
     {
         EngineHost.LoadScene(0);
-        SaveData.Instance.Gems = 90;
+        SaveData.Instance.Gems = 30;
         EngineHost.Frames(2);
         var rows = UpgradeCharacters.Instance;
         Assert.Equal(16, rows.ClassButtons.Count);
         Assert.Equal(GameMeta.GetMetaList().Take(16).Select(m => m.CharacterName), rows.Info.Select(i => i.TroopName.text));
-        Assert.All(rows.ClassButtons, b => Assert.Equal("30", Label(b)));
-        Assert.Equal("90", rows.GemsText.text);
+        Assert.All(rows.ClassButtons, b => Assert.Equal("10", Label(b)));
+        Assert.Equal("30", rows.GemsText.text);
         UpgradeInfo info = rows.Info[0];
         Assert.Equal("100", info.Health.text);
         Assert.Equal(GameMeta.GetCharacterMeta(0, 0).IconTeamA, info.Icon.sprite);
 
         EngineHost.Click(Row(0));
-        Assert.Equal(60, SaveData.Instance.Gems);
-        Assert.Equal("60", rows.GemsText.text);
+        Assert.Equal(20, SaveData.Instance.Gems);
+        Assert.Equal("20", rows.GemsText.text);
         Assert.Equal(1, GSF_SaveLoad.LoadProgress().CharacterIDs[0].UpgradeID);
         Assert.Equal("125", info.Health.text);
         Assert.Equal("14", info.Damage.text);
-        Assert.Equal("60", Label(Row(0)));
+        Assert.Equal("20", Label(Row(0)));
 
         EngineHost.Click(Row(0));
         Assert.Equal(0, SaveData.Instance.Gems);
@@ -183,7 +183,7 @@ public class MenuTests : SceneTest
         Assert.Equal("0", rows.GemsText.text);
         Assert.Equal(0, SaveData.Instance.GetCharacter(1).UpgradeID);
         Assert.Equal("140", rows.Info[1].Health.text);
-        Assert.Equal("30", Label(Row(1)));
+        Assert.Equal("10", Label(Row(1)));
         NoException();
     }
 

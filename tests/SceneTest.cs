@@ -43,20 +43,7 @@ public abstract class SceneTest : IDisposable
         EngineHost.DataPath = keep;
     }
 
-    /// <summary>Where a world point shows on the screen through Camera.main (for pressing on a cell).</summary>
-    protected static Vector3 ScreenPoint(Vector3 world)
-    {
-        Camera cam = Camera.main;
-        Vector3 local = Quaternion.Inverse(cam.transform.rotation) * (world - cam.transform.position);
-        float w = Screen.width, h = Screen.height;
-        if (cam.orthographic)
-        {
-            float s = h / 2 / cam.orthographicSize;
-            return new Vector3(w / 2 + local.x * s, h / 2 + local.y * s, local.z);
-        }
-        float tan = System.MathF.Tan(cam.fieldOfView * 0.5f * Mathf.Deg2Rad);
-        return new Vector3(w / 2 * (1 + local.x / (local.z * tan * w / h)), h / 2 * (1 + local.y / (local.z * tan)), local.z);
-    }
+    protected static Vector3 ScreenPoint(Vector3 world) => Scenes.ScreenPoint(world);
 
     protected static T Find<T>(string name) where T : Component => GameObject.Find(name).GetComponent<T>();
 }
