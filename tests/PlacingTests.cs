@@ -242,6 +242,8 @@ public class PlacingTests : SceneTest
         Drag(b[0]);
         Assert.Single(Units("TeamBObjects"));
         Labels("TeamB_Price", "80", "TeamB_Members", "1/12");
+        Drag(a[0]);
+        Labels("TeamA_Price", "880", "TeamA_Members", "11/12");
 
         EngineHost.Click(Find<Button>("RemoveAllButton"));
         EngineHost.Frame();
