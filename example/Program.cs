@@ -103,15 +103,7 @@ static class Program
             $"health {Text("Health")}, delay {Text("DamageRate")}");
         Transform[] cells = Enumerable.Range(0, grid.transform.childCount).Select(grid.transform.GetChild)
             .Where(c => c.gameObject.activeSelf && !c.GetComponent<CellInfo>().GetBoolOccupied()).ToArray();
-        EngineHost.Press(Scenes.ScreenPoint(cells[0].position));
-        EngineHost.Frame();
-        foreach (Transform cell in cells.Skip(1))
-        {
-            EngineHost.MoveMouse(Scenes.ScreenPoint(cell.position));
-            EngineHost.Frame();
-        }
-        EngineHost.Release(Scenes.ScreenPoint(cells[^1].position));
-        EngineHost.Frames(2);
+        Scenes.Drag(cells);
     }
 
     static void Totals(Text team, Text total, Text killed, Text dead) =>

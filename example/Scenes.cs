@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using PathologicalGames;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -55,6 +56,20 @@ public static class Scenes
         Prefabs.Make();
         EngineHost.RegisterScene(0, MenuScene.Build);
         EngineHost.RegisterScene(1, BattleScene.Build);
+    }
+
+    /// <summary>Press on the first cell, move over the others a frame each, release on the last.</summary>
+    public static void Drag(params Transform[] cells)
+    {
+        EngineHost.Press(ScreenPoint(cells[0].position));
+        EngineHost.Frame();
+        foreach (var cell in cells.Skip(1))
+        {
+            EngineHost.MoveMouse(ScreenPoint(cell.position));
+            EngineHost.Frame();
+        }
+        EngineHost.Release(ScreenPoint(cells[^1].position));
+        EngineHost.Frames(2);
     }
 
     /// <summary>Where a world point shows on the screen through Camera.main (where a player presses to hit it).</summary>

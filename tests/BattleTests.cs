@@ -21,7 +21,7 @@ public class BattleTests : SceneTest
 
     static void PressCell(string grid, int cell)
     {
-        Vector3 at = ScreenPoint(GameObject.Find(grid).GetComponentsInChildren<CellInfo>()[cell].transform.position);
+        Vector3 at = Scenes.ScreenPoint(GameObject.Find(grid).GetComponentsInChildren<CellInfo>()[cell].transform.position);
         EngineHost.Press(at);
         EngineHost.Frame();
         EngineHost.Release(at);

@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Scenes;
 
 /// <summary>
 /// The battle scene's shop, the choice of a unit, placing units on the grid, and the level's setup
@@ -32,20 +33,6 @@ public class PlacingTests : SceneTest
     /// <summary>A grid's shown cells (grid B also holds LevelManager's hidden copies).</summary>
     static Transform[] Cells(GameObject grid) =>
         Enumerable.Range(0, grid.transform.childCount).Select(grid.transform.GetChild).Where(c => c.gameObject.activeSelf).ToArray();
-
-    /// <summary>Press on the first cell, move over the others a frame each, release on the last.</summary>
-    static void Drag(params Transform[] cells)
-    {
-        EngineHost.Press(ScreenPoint(cells[0].position));
-        EngineHost.Frame();
-        foreach (var cell in cells.Skip(1))
-        {
-            EngineHost.MoveMouse(ScreenPoint(cell.position));
-            EngineHost.Frame();
-        }
-        EngineHost.Release(ScreenPoint(cells[^1].position));
-        EngineHost.Frames(2);
-    }
 
     static void Labels(string teamPrice, string price, string teamMembers, string members)
     {

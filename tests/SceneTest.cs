@@ -43,7 +43,5 @@ public abstract class SceneTest : IDisposable
         EngineHost.DataPath = keep;
     }
 
-    protected static Vector3 ScreenPoint(Vector3 world) => Scenes.ScreenPoint(world);
-
     protected static T Find<T>(string name) where T : Component => GameObject.Find(name).GetComponent<T>();
 }
