@@ -479,8 +479,7 @@ public class NPCSpawner : MonoBehaviour
     }
     /// <summary>
     /// Here layer 10 is treated as a Team A unit and layer 11 as a Team B unit. The hit object
-    /// itself is removed. The label change uses the currently selected meta rather than the removed
-    /// unit's own meta.
+    /// itself is removed. The label change uses the removed unit's own meta, as OnCellRemoval does.
     /// </summary>
     void OnPlaneRemoval(RaycastHit hit)
     {
@@ -490,13 +489,15 @@ public class NPCSpawner : MonoBehaviour
             if (hit.collider.gameObject.layer == 10)
             {
                 countA -= 1;
-                UpdateGUI(TeamA_Price, TeamA_Members, GameManager.Instance.MetaOfPlayer, UpdateGUIType.Decrement, GameManager.Instance.Sandbox);
+                var _char = hit.transform.gameObject.GetComponent<NPCBehaviour>();
+                UpdateGUI(TeamA_Price, TeamA_Members, GameMeta.GetCharacterMeta(_char.CharacterId, _char.UpgradeId), UpdateGUIType.Decrement, GameManager.Instance.Sandbox);
                 hit.transform.gameObject.GetComponent<NPCBehaviour>().RemoveNPC();
             }
             else if (hit.collider.gameObject.layer == 11)
             {
                 countB -= 1;
-                UpdateGUI(TeamB_Price, TeamB_Members, GameManager.Instance.MetaOfPlayer, UpdateGUIType.Decrement, GameManager.Instance.Sandbox);
+                var _char = hit.transform.gameObject.GetComponent<NPCBehaviour>();
+                UpdateGUI(TeamB_Price, TeamB_Members, GameMeta.GetCharacterMeta(_char.CharacterId, _char.UpgradeId), UpdateGUIType.Decrement, GameManager.Instance.Sandbox);
                 hit.transform.gameObject.GetComponent<NPCBehaviour>().RemoveNPC();
             }
         }
@@ -505,7 +506,8 @@ public class NPCSpawner : MonoBehaviour
             if (hit.collider.gameObject.layer == 10)
             {
                 countA -= 1;
-                UpdateGUI(TeamA_Price, TeamA_Members, GameManager.Instance.MetaOfPlayer, UpdateGUIType.Increment, GameManager.Instance.Sandbox);
+                var _char = hit.transform.gameObject.GetComponent<NPCBehaviour>();
+                UpdateGUI(TeamA_Price, TeamA_Members, GameMeta.GetCharacterMeta(_char.CharacterId, _char.UpgradeId), UpdateGUIType.Increment, GameManager.Instance.Sandbox);
                 hit.transform.gameObject.GetComponent<NPCBehaviour>().RemoveNPC();
             }
         }

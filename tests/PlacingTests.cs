@@ -363,11 +363,16 @@ public class PlacingTests : SceneTest
         EngineHost.Frames(2);
         Assert.Equal(3, Units("TeamBObjects").Length);
 
+        // With the Brawler (80) chosen, removing the Rifleman gives back the Rifleman's 100.
+        Choose("SquadPanel", 1);
+        EngineHost.Press(ScreenPoint(spot + new Vector3(4, 0, 0)));
+        EngineHost.Frames(2);
+        Labels("TeamA_Price", "820", "TeamA_Members", "2/6");
         EngineHost.Press(ScreenPoint(unit.position));
         EngineHost.Frames(2);
-        Assert.Empty(Units("TeamAObjects"));
-        Assert.Empty(m.TeamA_NPCManager);
-        Labels("TeamA_Price", "1000", "TeamA_Members", "0/6");
+        Assert.Equal("Brawler", Assert.Single(Units("TeamAObjects")).name);
+        Assert.Single(m.TeamA_NPCManager);
+        Labels("TeamA_Price", "920", "TeamA_Members", "1/6");
         NoException();
     }
 }
