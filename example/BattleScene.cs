@@ -84,8 +84,10 @@ public static class BattleScene
         spec.health = Label("Health", specPanel.transform, "0");
         spec.damageRate = Label("DamageRate", specPanel.transform, "0");
         m.SpecificationInOut = PopUp("Spec", canvas, "", specPanel);
-        m.SpecificationInOut.InButton.Get<Button>().onClick.AddListener(m.SpecificationMoveIn);
-        m.SpecificationInOut.OutButton.Get<Button>().onClick.AddListener(m.SpecificationMoveOut);
+        // The button that shows moves the panel and hands over to the other one, as NPCSpawner.ClearScreen does.
+        GameObject specIn = m.SpecificationInOut.InButton, specOut = m.SpecificationInOut.OutButton.Inactive();
+        specIn.Get<Button>().onClick.AddListener(() => { m.SpecificationMoveOut(); specIn.SetActive(false); specOut.SetActive(true); });
+        specOut.Get<Button>().onClick.AddListener(() => { m.SpecificationMoveIn(); specOut.SetActive(false); specIn.SetActive(true); });
 
         // The placing UI, hidden when the battle starts.
         var placing = UiObject("PlacingUI", canvas, typeof(ActiveDeactiveBattleStarted));
@@ -207,6 +209,7 @@ public static class BattleScene
         classes.ClassButtons = new List<Button>();
         for (int i = 0; i < 4; i++) classes.ClassButtons.Add(Button("Class" + i, classRow, Prefabs.Specs[i].Name));
         classes.specification = spec;
+        classes.SetListener();
         return shop;
     }
 }

@@ -61,6 +61,7 @@ public static class MenuScene
         park.PlaneToParkBehaviour = planeB;
         park.DelayBetweenNextFly = 2;
         planeB.GetComponent<NPCBehaviourType>().LandingPoint = parking.transform;
+        planeB.GetComponent<NPCBehaviourType>().Tier = AirForceTier.PatrolingAttack;
 
         var teamSelection = UiObject("TeamSelection", canvas, typeof(TeamSelection)).Get<TeamSelection>();
         teamSelection.TeamA = TeamType.USPolice;
@@ -68,14 +69,14 @@ public static class MenuScene
         Button("PoliceButton", teamSelection.transform, "战士", () => teamSelection.SetTeam(true));
         Button("MobButton", teamSelection.transform, "暴徒", () => teamSelection.SetTeam(false));
 
-        // Graphics: the panel shows the saved choices each time it opens.
+        // Graphics: the slider applies its step as it moves; the panel shows the saved choices each time it opens.
         var graphicsObject = UiObject("GraphicsSettings", canvas, typeof(GraphicsSettings));
         var graphics = graphicsObject.Get<GraphicsSettings>();
         var slider = UiObject("QualitySlider", graphicsObject.transform, typeof(Slider)).Get<Slider>();
+        slider.onValueChanged.AddListener(_ => graphics.value(slider));
         var toggle = UiObject("PostProcessingToggle", graphicsObject.transform, typeof(Toggle)).Get<Toggle>();
         Button("SaveGraphicsButton", graphicsObject.transform, "保存", () =>
         {
-            graphics.value(slider);
             graphics.SaveQuality(slider);
             graphics.ToggleChange(toggle);
         });

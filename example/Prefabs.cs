@@ -16,7 +16,6 @@ class Spec
     public NPCWeapons Weapon;
     public DeadType Dead;
     public NPCEra Era = NPCEra.Normal;
-    public AirForceTier Tier = AirForceTier.StayInAir;
     public bool Bomb, Ray;
     public float Health, Damage, Range, Delay, Speed;
     public int Price;
@@ -55,7 +54,7 @@ static class Prefabs
         new Spec("Sniper", Special, NPCTypes.Ranged, PROJECTILE, DeadType.ByRagdoll, 80, 35, 300, 8, 3.5f, 200),
         new Spec("Giant", Special, NPCTypes.Melee, MELEE, DeadType.ByAnimation, 400, 30, 16, 5, 3, 350) { Era = NPCEra.Giant },
         new Spec("Fighter", Air, NPCTypes.AirWithContinueFire, PROJECTILE, DeadType.ByThrowingChild, 150, 14, 260, 3, 6, 300),
-        new Spec("Patrol Plane", Air, NPCTypes.AirWithContinueFire, SEQUENCIAL, DeadType.ByThrowingChild, 140, 8, 260, 4, 6, 280) { Tier = AirForceTier.PatrolingAttack },
+        new Spec("Patrol Plane", Air, NPCTypes.AirWithContinueFire, SEQUENCIAL, DeadType.ByThrowingChild, 140, 8, 260, 4, 6, 280),
         new Spec("Dragon", Air, NPCTypes.AirWithStaticFire, PROJECTILE, DeadType.ByThrowingChild, 260, 20, 260, 4, 4, 400),
         new Spec("Helicopter", Air, NPCTypes.AirWithContinueFire, SEQUENCIAL, DeadType.ByThrowingChild, 170, 7, 240, 3, 5, 320),
         new Spec("Police Car", Vehicle, NPCTypes.Cars, PROJECTILE, DeadType.ByReplacingObject, 250, 12, 140, 3, 6, 250),
@@ -271,7 +270,7 @@ static class Prefabs
         var type = root.Get<NPCBehaviourType>();
         type.Type = s.Type;
         type.Era = s.Era;
-        type.Tier = s.Tier;
+        type.Tier = AirForceTier.StayInAir;   // PatrolingAttack lands on a ship: only the menu's parked plane has one
         type.DeadEffect = s.Dead;
         type.RetreatPointOffset = s.Type == NPCTypes.Cavalry ? 10 : 20;
         type.retreatCoolDown = 5;

@@ -13,7 +13,7 @@ using Xunit;
 public class BattleTests : SceneTest
 {
     // Character ids of the example's list.
-    const int Rifleman = 0, Brawler = 1, Sniper = 6, Kamikaze = 4, Lancer = 5, Giant = 7, Fighter = 8, Dragon = 10,
+    const int Rifleman = 0, Brawler = 1, Sniper = 6, Kamikaze = 4, Lancer = 5, Giant = 7, Fighter = 8, PatrolPlane = 9, Dragon = 10,
         PoliceCar = 12, Tank = 13, LaserTruck = 14, Gunboat = 15;
 
     /// <summary>A grid's cell by row (along x) and column (along z); team A's front is column 3, team B's column 0.</summary>
@@ -173,6 +173,12 @@ public class BattleTests : SceneTest
         Assert.Equal(10, SaveData.Instance.Gems);
         Restart();
         Assert.Equal(10, SaveData.Instance.Gems);
+
+        // Patrol Planes from the shop, with no ship to land on, keep attacking until the battle ends.
+        Sandbox((PatrolPlane, "GridA", Cell(1, 3)), (PatrolPlane, "GridA", Cell(4, 3)), (Brawler, "GridB", Cell(1, 0)), (Brawler, "GridB", Cell(4, 0)));
+        Play();
+        FramesUntil(() => NPCManager.Instance.BattleCompleted.activeSelf, 6000);
+        Assert.Equal("Soviet Wins", NPCManager.Instance.SandBoxWinText.text);
     }
 
     [Fact]
@@ -364,20 +370,33 @@ public class BattleTests : SceneTest
     }
 
     [Fact]
-    public void InfoAndSpecificationPanels_SlideToTheirMarkersOnTheirButtons()
+    public void InfoAndSpecificationPanels_SlideToTheirMarkersOnTheirButtons_AndThePlacedUnitsStatsCanBeBroughtBack()
     {
         EngineHost.LoadScene(1);
         EngineHost.Frame();
-        foreach (string name in new[] { "InfoPopUp", "Spec" })
+        PopUpInfo info = NPCManager.Instance.info;
+        EngineHost.Click(Find<Button>("InfoPopUpOutButton"));
+        EngineHost.Seconds(0.3f);
+        Near(GameObject.Find("InfoPopUpOut").transform.position, info.MovingPanel.transform.position, 0.001f);
+        EngineHost.Click(Find<Button>("InfoPopUpInButton"));
+        EngineHost.Seconds(0.3f);
+        Near(GameObject.Find("InfoPopUpIn").transform.position, info.MovingPanel.transform.position, 0.001f);
+
+        // The stats panel: the one button that shows moves it and hands over to the other; placing a unit moves it out.
+        PopUpInfo spec = NPCManager.Instance.SpecificationInOut;
+        void SpecButton(string shown, string moved)
         {
-            PopUpInfo popUp = name == "Spec" ? NPCManager.Instance.SpecificationInOut : NPCManager.Instance.info;
-            EngineHost.Click(Find<Button>(name + "OutButton"));
+            Assert.Null(GameObject.Find(shown == "In" ? "SpecOutButton" : "SpecInButton"));
+            EngineHost.Click(Find<Button>("Spec" + shown + "Button"));
             EngineHost.Seconds(0.3f);
-            Near(GameObject.Find(name + "Out").transform.position, popUp.MovingPanel.transform.position, 0.001f);
-            EngineHost.Click(Find<Button>(name + "InButton"));
-            EngineHost.Seconds(0.3f);
-            Near(GameObject.Find(name + "In").transform.position, popUp.MovingPanel.transform.position, 0.001f);
+            Near(GameObject.Find("Spec" + moved).transform.position, spec.MovingPanel.transform.position, 0.001f);
         }
+        SpecButton("In", "Out");
+        SpecButton("Out", "In");
+        Place(Rifleman, "GridA", Cell(2, 3));
+        EngineHost.Seconds(0.3f);
+        Near(GameObject.Find("SpecOut").transform.position, spec.MovingPanel.transform.position, 0.001f);
+        SpecButton("Out", "In");
     }
 
     [Fact]

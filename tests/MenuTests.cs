@@ -40,7 +40,7 @@ public class MenuTests : SceneTest
         NoException();
     }
 
-    // Job 2: step 2 sets quality 4; the step and post-processing are saved, shown when the panel reopens and after a restart.
+    // Job 2: step 2 sets quality 4; the step and post-processing are saved, shown when the panel reopens and in force after a restart.
     [Fact]
     public void GraphicsChoiceIsAppliedSavedAndShownAgainAfterARestart()
     {
@@ -68,6 +68,7 @@ public class MenuTests : SceneTest
         EngineHost.LoadScene(0);
         EngineHost.Frame();
         Assert.Equal(2, Find<Slider>("QualitySlider").value);
+        Assert.Equal(4, QualitySettings.GetQualityLevel());
         Assert.True(Find<Toggle>("PostProcessingToggle").isOn);
         NoException();
     }

@@ -146,7 +146,6 @@ public class PlacingTests : SceneTest
             Assert.Equal(Vector3.zero, army.HighlightedImage.GetComponent<RectTransform>().localPosition);
         }
 
-        Find<ClassContainer>("Shop").SetListener();
         EngineHost.Click(Find<Button>("Class2"));
         var spec = Find<ShowSpecificationOfArmyMan>("Specification");
         Assert.Equal(new[] { "28", "165" }, new[] { spec.damage.text, spec.health.text });

@@ -6,6 +6,7 @@ using UnityEngine.Events;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
 
     [Serializable]
     public class UnityEvent
@@ -28,6 +29,18 @@ namespace UnityEngine.Events
                     ? (UnityAction)Delegate.CreateDelegate(typeof(UnityAction), copy, call.Method)
                     : call);
             return e;
+        }
+    }
+
+    public class UnityEvent<T0>
+    {
+        readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
+
+        public void AddListener(UnityAction<T0> call) => calls.Add(call);
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (var call in calls.ToArray()) call(arg0);
         }
     }
 }
@@ -85,7 +98,21 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        public float value { get; set; }
+        [Serializable] public class SliderEvent : UnityEvent<float> { }
+        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
+
+        // As in Unity, setting a new value raises onValueChanged; setting the same value does not.
+        float current;
+        public float value
+        {
+            get => current;
+            set
+            {
+                if (current == value) return;
+                current = value;
+                onValueChanged.Invoke(value);
+            }
+        }
     }
 
     public class Toggle : Selectable
