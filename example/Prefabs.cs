@@ -153,10 +153,10 @@ static class Prefabs
         GemsPrice = up * 10,
     };
 
-    /// <summary>A pooled bullet: pushed by NPCWeapon with an impulse (mass 1, so speed = ProjectileSpeed).</summary>
+    /// <summary>A pooled bullet: pushed by NPCWeapon with an impulse (mass 1, so speed = ProjectileSpeed); one that misses goes back after 2.5 s.</summary>
     static GameObject Projectile(string name, bool gravity)
     {
-        var go = EngineHost.Prefab(name, typeof(Rigidbody), typeof(BoxCollider), typeof(MeshRenderer), typeof(NPCProjectileBullet));
+        var go = EngineHost.Prefab(name, typeof(Rigidbody), typeof(BoxCollider), typeof(MeshRenderer), typeof(NPCProjectileBullet), typeof(DespawnItself));
         var body = go.Get<Rigidbody>();
         body.mass = 1;
         body.useGravity = gravity;

@@ -107,7 +107,6 @@ public class GameMeta : MonoBehaviour
     /// </summary>
     public static bool IsUpgradeAvailable(int characterId)
     {
-        SavedCharacter saved = SaveData.Instance.GetCharacter(characterId);
-        return saved != null && saved.UpgradeID + 1 < GetMetaList()[characterId].Upgrades.Count;
+        return SaveData.Instance.GetCharacter(characterId).UpgradeID + 1 < GetMetaList()[characterId].Upgrades.Count;
     }
 }

@@ -1,4 +1,3 @@
-using System.Collections;
 using PathologicalGames;
 using UnityEngine;
 
@@ -15,29 +14,14 @@ public class NPCProjectileBullet : MonoBehaviour
     public GameObject targetObject;
     public Collider targetCollider;
     public float BulletDamage;
-    public float LifeTime = 3f;
-
-    Rigidbody body;
-
-    void Awake()
-    {
-        body = GetComponent<Rigidbody>();
-    }
 
     /// <summary>
-    /// A reused bullet starts still; one that hits nothing goes back after LifeTime seconds.
+    /// A reused bullet keeps the velocity it had when it went back; it starts still, so that
+    /// NPCWeapon's push alone sets its flight.
     /// </summary>
     void OnSpawned()
     {
-        body.velocity = Vector3.zero;
-        StopAllCoroutines();
-        StartCoroutine(ReturnAfterLifeTime());
-    }
-
-    IEnumerator ReturnAfterLifeTime()
-    {
-        yield return new WaitForSeconds(LifeTime);
-        ReturnToPool();
+        GetComponent<Rigidbody>().velocity = Vector3.zero;
     }
 
     void OnCollisionEnter(Collision Col)
@@ -73,12 +57,6 @@ public class NPCProjectileBullet : MonoBehaviour
                 unit.ReceiveDamage(BulletDamage);
             }
         }
-        ReturnToPool();
-    }
-
-    void ReturnToPool()
-    {
-        StopAllCoroutines();
         PoolManager.Pools[CollisionTypes.Projectiles.ToString()].Despawn(transform);
     }
 }

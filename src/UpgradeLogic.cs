@@ -12,10 +12,6 @@ public class UpgradeLogic : MonoBehaviour
     /// </summary>
     public void Upgrade(int characterId, int upgradeId, Text gemsText, Button button)
     {
-        if (!GameMeta.IsUpgradeAvailable(characterId))
-        {
-            return;
-        }
         SavedCharacter saved = SaveData.Instance.GetCharacter(characterId);
         int price = GameMeta.GetCharacterMeta(characterId, saved.UpgradeID + 1).CharacterAttributes.GemsPrice;
         if (SaveData.Instance.Gems < price)

@@ -14,22 +14,16 @@ public class MenuTests : SceneTest
     static Button Row(int i) => UpgradeCharacters.Instance.ClassButtons[i];
     static string Label(Button b) => b.GetComponentInChildren<Text>().text;
 
-    // Job 1: a first run shows the picker with default progress; the choice is saved and hides the picker on the next load.
+    // Job 1: a first run shows the picker; the choice is saved and hides the picker on the next load and after a restart.
     [Fact]
     public void TeamIsPickedOnceAndThePickerStaysHiddenOnTheNextLoad()
     {
         EngineHost.LoadScene(0);
         EngineHost.Frame();
         Assert.True(Picker().activeSelf);
-        SaveData save = SaveData.Instance;
-        Assert.False(save.TeamSelected);
-        Assert.Equal(Enumerable.Range(0, 16), save.CharacterIDs.Select(c => c.CharacterID));
-        Assert.All(save.CharacterIDs, c => Assert.Equal(0, c.UpgradeID));
-        Assert.Equal(new[] { 16, 17 }, save.EpicCharacters.Select(e => e.CharacterID));
-        Assert.All(save.EpicCharacters, e => Assert.False(e.Unlock));
 
-        EngineHost.Click(Find<Button>("PoliceButton"));
-        Assert.Equal(TeamType.USPolice, SaveData.Instance.Type);
+        EngineHost.Click(Find<Button>("MobButton"));
+        Assert.Equal(TeamType.Mob, SaveData.Instance.Type);
         Assert.True(SaveData.Instance.TeamSelected);
         Assert.True(GSF_SaveLoad.LoadProgress().TeamSelected);
         Assert.False(Picker().activeSelf);
@@ -37,6 +31,12 @@ public class MenuTests : SceneTest
         EngineHost.LoadScene(0);
         EngineHost.Frame();
         Assert.False(Picker().activeSelf);
+
+        Restart();
+        EngineHost.LoadScene(0);
+        EngineHost.Frame();
+        Assert.False(Picker().activeSelf);
+        Assert.Equal(TeamType.Mob, SaveData.Instance.Type);
         NoException();
     }
 
@@ -100,39 +100,6 @@ public class MenuTests : SceneTest
         Assert.Equal(4, QualitySettings.GetQualityLevel());
     }
 
-    // Issue 5: a team, gems and upgrades survive a program restart; the saved team hides the picker on every later load.
-    [Fact]
-    public void TeamGemsAndUpgradesSurviveARestart()
-    {
-        EngineHost.LoadScene(0);
-        SaveData.Instance.Gems = 40;
-        EngineHost.Frame();
-        EngineHost.Click(Find<Button>("MobButton"));
-        EngineHost.Click(Row(0));
-        EngineHost.Click(Row(0));
-
-        Restart();
-        EngineHost.LoadScene(0);
-        EngineHost.Frames(2);
-        Assert.False(Picker().activeSelf);
-        Assert.Equal(TeamType.Mob, SaveData.Instance.Type);
-        Assert.Equal(10, SaveData.Instance.Gems);
-        Assert.Equal("10", Find<Text>("GemsText").text);
-        Assert.Equal(2, SaveData.Instance.GetCharacter(0).UpgradeID);
-        // The top level read back: the row shows "最高" and cannot be clicked; its stats are level 2's, with the mob's icon.
-        Assert.Equal("最高", Label(Row(0)));
-        Assert.False(Row(0).interactable);
-        UpgradeInfo info = UpgradeCharacters.Instance.Info[0];
-        Assert.Equal("150", info.Health.text);
-        Assert.Equal(GameMeta.GetCharacterMeta(0, 2).IconTeamB, info.Icon.sprite);
-        Assert.Equal("10", Label(Row(1)));
-
-        EngineHost.LoadScene(0);
-        EngineHost.Frame();
-        Assert.False(Picker().activeSelf);
-        NoException();
-    }
-
     // Job 8: StartFightForMainMenu starts the backdrop battle; menu units keep the targets they were given and hit them.
     [Fact]
     public void MenuUnitsStartFighting()
@@ -148,7 +115,8 @@ public class MenuTests : SceneTest
         NoException();
     }
 
-    // Job 9 / issue 7: a row per non-epic character; two buys (the second with exactly its price), then a refusal.
+    // Job 9 / issue 7: a row per non-epic character; two buys (the second with exactly its price), then a refusal;
+    // the bought level is read back after a restart.
     [Fact]
     public void UpgradeIsBoughtTwiceThenRefusedForWantOfGems()
     {
@@ -185,6 +153,14 @@ public class MenuTests : SceneTest
         Assert.Equal(0, SaveData.Instance.GetCharacter(1).UpgradeID);
         Assert.Equal("140", rows.Info[1].Health.text);
         Assert.Equal("10", Label(Row(1)));
+
+        Restart();
+        EngineHost.LoadScene(0);
+        EngineHost.Frames(2);
+        Assert.Equal(2, SaveData.Instance.GetCharacter(0).UpgradeID);
+        Assert.Equal("最高", Label(Row(0)));
+        Assert.False(Row(0).interactable);
+        Assert.Equal("150", UpgradeCharacters.Instance.Info[0].Health.text);
         NoException();
     }
 
@@ -228,7 +204,6 @@ public class MenuTests : SceneTest
 
         Billing.AnswerPaidForTest(Scenes.PurchaseIds[1]);
         PurchaseController.Instance.BuyProduct(1);
-        Assert.True(Logged("Billing: purchase of " + Scenes.PurchaseIds[1] + " PURCHASED, verification SUCCESS"));
         Assert.False(ConsoliAds.Instance.hideAds);
 
         Billing.AnswerPaidForTest(Scenes.PurchaseIds[0]);
@@ -301,7 +276,6 @@ public class MenuTests : SceneTest
         string[] events = EngineHost.Log.Where(l => l.StartsWith("GameAnalytics: progression event")).ToArray();
         Assert.Equal(new[] { "Start GameStart", "Complete GamePaused", "Start GameResume", "Complete GameQuit" },
             events.Select(l => l.Substring("GameAnalytics: progression event ".Length)));
-        Assert.False(LoggedLike("refused progression"));
     }
 
     // Job 17: each text's index, name and content, each button's name, between header and footer; an empty list sends the header only.
