@@ -9,7 +9,7 @@ using UnityEngine.Events;
 namespace UnityEngine
 {
     public enum Space { World, Self }
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+    public enum SendMessageOptions { DontRequireReceiver }
 
     public class Object
     {
@@ -165,18 +165,13 @@ namespace UnityEngine
             return default;
         }
 
-        public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
-
         // Calls the method on every MonoBehaviour of this object and its active children (disabled ones too, as Unity does).
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        public void BroadcastMessage(string methodName, SendMessageOptions options)
         {
             var list = new List<MonoBehaviour>();
             Collect(list, false);
-            bool received = false;
             foreach (var mb in list)
-                if (!mb.destroyed && World.Method(mb.GetType(), methodName, true) != null) { received = true; World.Call(mb, methodName, parameter, true); }
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError($"BroadcastMessage {methodName} has no receiver!");
+                if (!mb.destroyed) World.Call(mb, methodName, null, true);
         }
     }
 
@@ -192,7 +187,7 @@ namespace UnityEngine
         public GameObject gameObject => destroyed ? throw new MissingReferenceException(GetType().Name) : go;
         public Transform transform => gameObject.transform;
         public override string name { get => go.name; set => go.name = value; }
-        public string tag { get => go.tag; set => go.tag = value; }
+        public string tag => go.tag;
         public bool CompareTag(string tag) => go.CompareTag(tag);
         public T GetComponent<T>() => go.GetComponent<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
@@ -212,7 +207,7 @@ namespace UnityEngine
         internal readonly List<Transform> children = new List<Transform>();
 
         public Vector3 localPosition { get => lpos; set => lpos = value; }
-        public Quaternion localRotation { get => lrot; set => lrot = value; }
+        public Quaternion localRotation => lrot;
         public Vector3 localScale { get => lscale; set => lscale = value; }
 
         public Vector3 position
@@ -230,7 +225,6 @@ namespace UnityEngine
         public Vector3 lossyScale => par is null ? lscale : Vector3.Scale(par.lossyScale, lscale);
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 up => rotation * Vector3.up;
-        public Vector3 right => rotation * Vector3.right;
 
         public Transform root { get { var t = this; while (t.par is not null) t = t.par; return t; } }
         public int childCount => children.Count;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Impulse = 1, Acceleration = 5 }
+    public enum ForceMode { Impulse = 1 }
 
     public class Collider : Component
     {
@@ -58,7 +58,6 @@ namespace UnityEngine
 
     public class CapsuleCollider : Collider
     {
-        public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2;
         public int direction { get; set; } = 1;
@@ -68,7 +67,7 @@ namespace UnityEngine
             get
             {
                 float d = radius * 2, h = Math.Max(height, d);
-                return new Bounds(center, new Vector3(direction == 0 ? h : d, direction == 1 ? h : d, direction == 2 ? h : d));
+                return new Bounds(Vector3.zero, new Vector3(direction == 0 ? h : d, direction == 1 ? h : d, direction == 2 ? h : d));
             }
         }
     }
@@ -76,7 +75,7 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         bool kinematic;
-        Vector3 accel, angularAccel;
+        Vector3 accel;
 
         public Vector3 velocity { get; set; }
         public Vector3 angularVelocity { get; set; }
@@ -89,21 +88,17 @@ namespace UnityEngine
             set { kinematic = value; if (value) velocity = angularVelocity = Vector3.zero; }
         }
 
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        public void AddForce(Vector3 force, ForceMode mode)
         {
             if (kinematic) return;
-            if (mode == ForceMode.Force) accel += force / mass;
-            else if (mode == ForceMode.Acceleration) accel += force;
-            else velocity += mode == ForceMode.Impulse ? force / mass : force;
+            velocity += force / mass;
         }
 
         // Inertia is taken as the mass.
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
+        public void AddTorque(Vector3 torque, ForceMode mode)
         {
             if (kinematic) return;
-            if (mode == ForceMode.Force) angularAccel += torque / mass;
-            else if (mode == ForceMode.Acceleration) angularAccel += torque;
-            else angularVelocity += mode == ForceMode.Impulse ? torque / mass : torque;
+            angularVelocity += torque / mass;
         }
 
         internal void Step(float dt)
@@ -114,12 +109,11 @@ namespace UnityEngine
                 var cf = go.GetComponent<ConstantForce>();
                 if (cf && cf.enabled) accel += cf.force / mass;
                 velocity += accel * dt;
-                angularVelocity += angularAccel * dt;
                 transform.position += velocity * dt;
                 float w = angularVelocity.magnitude;
                 if (w > 1e-6f) transform.rotation = Quaternion.Normalize(Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, angularVelocity / w) * transform.rotation);
             }
-            accel = angularAccel = Vector3.zero;
+            accel = Vector3.zero;
         }
     }
 

@@ -7,7 +7,7 @@ namespace UnityEngine
     {
         const float Near = 0.3f;
         public float fieldOfView { get; set; } = 60;
-        public bool orthographic { get; set; }
+        public bool orthographic { get; }
         public float orthographicSize { get; set; } = 5;
 
         // The first enabled camera of an active object tagged MainCamera.
@@ -26,8 +26,6 @@ namespace UnityEngine
             float aspect = (float)Screen.width / Screen.height;
             float nx = 2 * pos.x / Screen.width - 1, ny = 2 * pos.y / Screen.height - 1;
             Transform t = transform;
-            if (orthographic)
-                return new Ray(t.position + t.right * (nx * orthographicSize * aspect) + t.up * (ny * orthographicSize), t.forward);
             float tan = (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
             Vector3 dir = t.rotation * new Vector3(nx * tan * aspect, ny * tan, 1);
             return new Ray(t.position + dir * Near, dir);
@@ -49,7 +47,7 @@ namespace UnityEngine
         Material shared;
         public bool enabled { get; set; } = true;
         public Bounds bounds { get; set; }
-        public Material sharedMaterial { get => shared; set => shared = value; }
+        public Material sharedMaterial => shared;
 
         // This renderer's own copy of its material, made on first use, as in Unity.
         public Material material

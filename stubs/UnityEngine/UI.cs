@@ -80,7 +80,7 @@ namespace UnityEngine.UI
     public class Button : Selectable
     {
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
-        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+        public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
     }
 
     public class Slider : Selectable
