@@ -99,7 +99,7 @@ namespace UnityEngine.UI
     public class Slider : Selectable
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
-        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
+        public SliderEvent onValueChanged { get; } = new SliderEvent();
 
         // As in Unity, setting a new value raises onValueChanged; setting the same value does not.
         float current;
