@@ -48,6 +48,7 @@ public class CameraMovement : MonoBehaviour
     public float shakeAmount = 0.7f;
     public float decreaseFactor = 1.0f;
     Vector3 originalPos;
+    Vector3 shakeOffset;
     float TimeDelay;
     void Awake()
     {
@@ -86,12 +87,14 @@ public class CameraMovement : MonoBehaviour
             }
         }
         
-        // The shake is offset from originalPos, which is taken at the end of the previous frame.
+        // The shake is offset from originalPos, which is taken at the end of the previous frame
+        // less that frame's shake offset, so the camera comes back there when the shake ends.
         if (shaketrue)
         {
             if (shakeDuration > 0)
             {
-                transform.localPosition = originalPos + Random.insideUnitSphere * shakeAmount;
+                shakeOffset = Random.insideUnitSphere * shakeAmount;
+                transform.localPosition = originalPos + shakeOffset;
                 shakeDuration -= Time.deltaTime * decreaseFactor;
             }
             else
@@ -100,6 +103,7 @@ public class CameraMovement : MonoBehaviour
                 // decreaseFactor seconds, for example 1 second at factor 1.
                 shakeDuration = 1f;
                 transform.localPosition = originalPos;
+                shakeOffset = Vector3.zero;
                 shaketrue = false;
             }
         }
@@ -108,13 +112,15 @@ public class CameraMovement : MonoBehaviour
         {
             if (shakeDurationMelee > 0)
             {
-                transform.localPosition = originalPos + Random.insideUnitSphere * shakeAmountMelee;
+                shakeOffset = Random.insideUnitSphere * shakeAmountMelee;
+                transform.localPosition = originalPos + shakeOffset;
                 shakeDurationMelee -= Time.deltaTime * decreaseFactorMelee;
             }
             else
             {
                 shakeDurationMelee = 1f;
                 transform.localPosition = originalPos;
+                shakeOffset = Vector3.zero;
                 shaketrueMelee = false;
             }
         }
@@ -143,7 +149,7 @@ public class CameraMovement : MonoBehaviour
             RotateCamera(LookX, LookY);
         }
 
-        originalPos = Self.localPosition;
+        originalPos = Self.localPosition - shakeOffset;
     }
 
     /// <summary>

@@ -31,6 +31,10 @@ public class DestroyRagdoll : MonoBehaviour
     void OnEnable()
     {
         MakeIsKinematic(false);
+        for (int i = 0; i < coll.Count; i++)
+        {
+            coll[i].enabled = true;
+        }
         force.enabled = true;
         // Both delays are scaled by ten, so a DestroyTime of 1 waits 10 seconds before colliders
         // are disabled.
@@ -40,9 +44,8 @@ public class DestroyRagdoll : MonoBehaviour
     IEnumerator RemoveForceOnObject(float time)
     {
         yield return new WaitForSeconds(time);
-        // The force component is destroyed, not disabled, so a second OnEnable would hit a
-        // destroyed reference.
-        Destroy(force);
+        // The force is only disabled, so a later OnEnable can push the ragdoll again.
+        force.enabled = false;
     }
     IEnumerator RemoveForce(float time)
     {

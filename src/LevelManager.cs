@@ -82,13 +82,12 @@ public class LevelManager : MonoBehaviour
     {
         float y = 0;
         float gy = 0;
-        // Rows advance by CellOffset while columns advance by CellOffsetZ, but the column bound
-        // uses CellOffset. With CellOffset 2 and CellOffsetZ 1, each row gets 2 × Columns cells.
+        // Rows advance by CellOffset and columns by CellOffsetZ, so each row gets Columns cells.
         for (; y < Rows * CellOffset; y += CellOffset)
         {
             float x = 0;
             float gx = 0;
-            for (; x < Columns * CellOffset; x += CellOffsetZ)
+            for (; x < Columns * CellOffsetZ; x += CellOffsetZ)
             {
                 GameObject obj = Instantiate(Cell, Vector3.zero,ParentObj.transform.rotation);
                 obj.tag = ParentObj.tag;

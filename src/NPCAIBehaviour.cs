@@ -644,10 +644,10 @@ public class NPCBehaviour : MonoBehaviour
             // instead of the whole unit.
             var lookRot = Quaternion.LookRotation(TargetAI_T.position - NewLookAtTarget.transform.position);
             float ybb;
-            // Lerping raw Euler y angles can take the long way round where they wrap. For example,
-            // from 350 to 10 it sweeps down through 180. A speed factor times deltaTime of 1 or
-            // more snaps straight to the target angle.
-            ybb = Mathf.Lerp(NewLookAtTarget.transform.rotation.eulerAngles.y, lookRot.eulerAngles.y, Time.deltaTime * lookAtSpeed);
+            // The y angle turns the short way round where it wraps, for example from 350 to 10
+            // through 0. A speed factor times deltaTime of 1 or more snaps straight to the target
+            // angle.
+            ybb = Mathf.LerpAngle(NewLookAtTarget.transform.rotation.eulerAngles.y, lookRot.eulerAngles.y, Time.deltaTime * lookAtSpeed);
 
            
             NewLookAtTarget.transform.rotation = Quaternion.Euler(new Vector3(NewLookAtTarget.transform.rotation.eulerAngles.x, ybb, NewLookAtTarget.transform.rotation.eulerAngles.z));
@@ -663,7 +663,7 @@ public class NPCBehaviour : MonoBehaviour
         {
             var lookRot = Quaternion.LookRotation(TargetAI_T.position - Self.position);
             float yDegree;
-            yDegree = Mathf.Lerp(Self.rotation.eulerAngles.y, lookRot.eulerAngles.y, Time.deltaTime * lookAtSpeed);
+            yDegree = Mathf.LerpAngle(Self.rotation.eulerAngles.y, lookRot.eulerAngles.y, Time.deltaTime * lookAtSpeed);
 
 
             Self.rotation = Quaternion.Euler(new Vector3(Self.rotation.eulerAngles.x, yDegree, Self.rotation.eulerAngles.z));
@@ -770,7 +770,7 @@ public class NPCBehaviour : MonoBehaviour
                             // without checking for null.
                             if(NPC_BehaviourType.RetreatPoint == null)
                             {
-                                Vector3 RetreatPoint = new Vector3(Self.localPosition.x, Self.localPosition.y, Self.localPosition.z + NPC_BehaviourType.RetreatPointOffset);
+                                Vector3 RetreatPoint = new Vector3(0, 0, NPC_BehaviourType.RetreatPointOffset);
                                 // The point is made as a child of this unit, so the offset is
                                 // applied in the unit's local space. The retreat step then
                                 // unparents it.
@@ -1048,7 +1048,7 @@ public class NPCBehaviour : MonoBehaviour
         NPC_BehaviourType.cooldown += 0.1f;
         if (NPC_BehaviourType.RetreatPoint == null)
         {
-            Vector3 RetreatPoint = new Vector3(Self.localPosition.x, Self.localPosition.y, Self.localPosition.z + NPC_BehaviourType.RetreatPointOffset);
+            Vector3 RetreatPoint = new Vector3(0, 0, NPC_BehaviourType.RetreatPointOffset);
             NPC_BehaviourType.RetreatPoint = Instantiate(NPCManager.Instance.offsetPoint, Self).transform;
             NPC_BehaviourType.RetreatPoint.localPosition = RetreatPoint;
             // The point is unparented right after it is placed, so it stays fixed in the world
@@ -1116,9 +1116,8 @@ public class NPCBehaviour : MonoBehaviour
 
         if(NPC_BehaviourType.LandingPoint != null)
         {
-            // These are signed differences, not distances, so landing happens whenever the point
-            // is less than 0.2 ahead on x and z, including anywhere behind the unit.
-            if (NPC_BehaviourType.LandingPoint.position.x - Self.position.x < 0.2f && NPC_BehaviourType.LandingPoint.position.z - Self.position.z < 0.2f)
+            // Landing starts once the point is within 0.2 on both x and z.
+            if (Mathf.Abs(NPC_BehaviourType.LandingPoint.position.x - Self.position.x) < 0.2f && Mathf.Abs(NPC_BehaviourType.LandingPoint.position.z - Self.position.z) < 0.2f)
             {
                 NPC_State.ChangeNPCState(NPCStates.FlyDown);
             }
@@ -1134,7 +1133,7 @@ public class NPCBehaviour : MonoBehaviour
         NPC_BehaviourType.cooldown += 0.1f;
         if (NPC_BehaviourType.RetreatPoint == null)
         {
-            Vector3 RetreatPoint = new Vector3(Self.localPosition.x, Self.localPosition.y, Self.localPosition.z - NPC_BehaviourType.RetreatPointOffset);
+            Vector3 RetreatPoint = new Vector3(0, 0, -NPC_BehaviourType.RetreatPointOffset);
             NPC_BehaviourType.RetreatPoint = Instantiate(NPCManager.Instance.offsetPoint, Self).transform;
             NPC_BehaviourType.RetreatPoint.localPosition = RetreatPoint;
             NPC_BehaviourType.RetreatPoint.parent = null;
@@ -1446,7 +1445,7 @@ public class NPCBehaviour : MonoBehaviour
     {
         var lookRot = Quaternion.LookRotation(target.position - Self.position);
 
-        var yDegree = Mathf.Lerp(Self.rotation.eulerAngles.y, lookRot.eulerAngles.y, Time.deltaTime * LookSpeed);
+        var yDegree = Mathf.LerpAngle(Self.rotation.eulerAngles.y, lookRot.eulerAngles.y, Time.deltaTime * LookSpeed);
         Self.rotation = Quaternion.Euler(new Vector3(Self.rotation.eulerAngles.x, yDegree, Self.rotation.eulerAngles.z));
     }
 

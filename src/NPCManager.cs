@@ -123,7 +123,7 @@ public class NPCManager : MonoBehaviour
             }
 
             // Outside sandbox only team A's grid stays visible, and the level supplies team B.
-            if (!GameManager.Instance.Sandbox)
+            if (!GameManager.Instance.Sandbox && GridB != null)
             {
                 GridB.SetActive(false);
             }
@@ -526,9 +526,9 @@ public class NPCManager : MonoBehaviour
             float coloffset = 0;
             float countcol = 0;
 
-            // Columns step by CellOffsetZ but stop at Columns * CellOffset. With Columns 4,
-            // CellOffset 2 and CellOffsetZ 1, that gives 8 columns at z 0 to 7.
-            while (coloffset < Columns * CellOffset)
+            // Columns step by CellOffsetZ until Columns * CellOffsetZ. With Columns 4 and
+            // CellOffsetZ 1, that gives 4 columns at z 0 to 3.
+            while (coloffset < Columns * CellOffsetZ)
             {
                 GameObject obj = Instantiate(Cell, Vector3.zero, ParentObj.rotation);
                 obj.tag = ParentObj.tag;

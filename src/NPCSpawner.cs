@@ -229,6 +229,12 @@ public class NPCSpawner : MonoBehaviour
                     OnCellRemoval(hit);
                 }
             }
+            // A release over nothing the raycast hits ends either mode as well.
+            else if (Input.GetMouseButtonUp(0))
+            {
+                placing = false;
+                removal = false;
+            }
         }
     }
 

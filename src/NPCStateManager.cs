@@ -472,8 +472,8 @@ public class NPCStateManager : MonoBehaviour
 
 
     /// <summary>
-    /// Every parked plane is told to change its retreat type; a null entry from a parking point
-    /// with no plane would throw.
+    /// Every parked plane is told to change its retreat type; a parking point with no plane, or
+    /// whose plane is destroyed, is passed over.
     /// </summary>
     private void CheckShip()
     {
@@ -481,7 +481,10 @@ public class NPCStateManager : MonoBehaviour
         {
             for (int i = 0; i < NPC_Main.PlaneStoppingPoint.Count; i++)
             {
-                NPC_Main.PlaneStoppingPoint[i].ChangeRetreatType();
+                if (NPC_Main.PlaneStoppingPoint[i] != null)
+                {
+                    NPC_Main.PlaneStoppingPoint[i].ChangeRetreatType();
+                }
             }
         }
     }

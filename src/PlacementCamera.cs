@@ -46,6 +46,7 @@ public class PlacementCamera : MonoBehaviour
     Transform Self;
     public CanvasGroup Group;
     float yVelocity;
+    float xVelocity;
     Camera Cam;
     bool showjoystick;
 
@@ -137,7 +138,7 @@ public class PlacementCamera : MonoBehaviour
                 tempMoveY = UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.GetAxis("Horizontal");
 
                 // The inputs are negated, so stick directions move the camera the opposite way.
-                MoveX = Mathf.SmoothDamp(MoveX, -tempMoveX, ref yVelocity, DampTime * Time.deltaTime);
+                MoveX = Mathf.SmoothDamp(MoveX, -tempMoveX, ref xVelocity, DampTime * Time.deltaTime);
                 MoveY = Mathf.SmoothDamp(MoveY, -tempMoveY, ref yVelocity, DampTime * Time.deltaTime);
                 // The arguments are swapped: the smoothed vertical value goes in as y and the
                 // horizontal value as x.

@@ -110,6 +110,7 @@ public class BattleTests : SceneTest
         var machines = units.ToDictionary(u => u, u => u.GetStateMachine());
         var bodies = units.ToDictionary(u => u, u => u.transform);
         var seen = units.ToDictionary(u => u, u => new List<NPCStates>());
+        var retreat = new Dictionary<NPCBehaviour, float>();   // each unit's distance to its first retreat point
 
         Play();
         Assert.True(GameManager.Instance.BattleStarted);
@@ -124,6 +125,8 @@ public class BattleTests : SceneTest
             lastDead = alive.Where(u => !machines[u].IsAlive).ToList();
             foreach (var u in units)
                 if (seen[u].Count == 0 || seen[u][^1] != machines[u].State) seen[u].Add(machines[u].State);
+            foreach (var u in alive.Where(u => machines[u].IsAlive && kinds[u].RetreatPoint && !retreat.ContainsKey(u)))
+                retreat[u] = (kinds[u].RetreatPoint.position - bodies[u].position).magnitude;
         }
         Assert.True(m.TeamACount == 0 || m.TeamBCount == 0);
 
@@ -138,6 +141,9 @@ public class BattleTests : SceneTest
             if (type == NPCTypes.Cars || type == NPCTypes.Cavalry) Assert.Contains(NPCStates.Retreat, path);
             if (kinds[u].Era == NPCEra.Kamikaze) Assert.True(!machines[u].IsAlive && u.Health > 0, "a kamikaze dies by its own shot");
         }
+        // Cars back off, cavalry and aircraft go on, each to a point its retreat offset away.
+        Assert.Superset(new HashSet<NPCTypes> { NPCTypes.Cars, NPCTypes.Cavalry, NPCTypes.AirWithContinueFire }, retreat.Keys.Select(u => kinds[u].Type).ToHashSet());
+        Assert.All(retreat, kv => Assert.Equal(kinds[kv.Key].RetreatPointOffset, kv.Value, 0.01f));
         // The losing side: every type died.
         NPCTeams loser = m.TeamACount == 0 ? NPCTeams.TeamA : NPCTeams.TeamB;
         Assert.All(machines.Where(kv => kv.Key.Team == loser), kv => Assert.False(kv.Value.IsAlive));
@@ -323,11 +329,15 @@ public class BattleTests : SceneTest
         }
         Assert.True(shaken);
 
-        // The melee shake starts from its own call the same way, and ends by itself.
+        // The melee shake starts from its own call the same way, and ends by itself where the camera stood.
+        FramesUntil(() => !movement.shaketrue, 100);
+        Vector3 still = movement.transform.localPosition;
         movement.CameraShakeMelee();
         Assert.True(movement.shaketrueMelee);
         EngineHost.Seconds(1f);
         Assert.False(movement.shaketrueMelee);
+        FramesUntil(() => !movement.shaketrue, 100);
+        Near(still, movement.transform.localPosition, 0.001f);
     }
 
     [Fact]
@@ -475,6 +485,12 @@ public class BattleTests : SceneTest
         Assert.Null(part.GetComponent<BoxCollider>());
         Assert.True(part.position.y < 0);
         Assert.True(boom && boomBack, "an explosion plays its sound and goes back to the pool");
+        // Enabled again, the ragdoll gets back its colliders and its push.
+        var ragdoll = rag.GetComponent<DestroyRagdoll>();
+        ragdoll.enabled = false;
+        ragdoll.enabled = true;
+        Assert.All(ragColliders, c => Assert.True(c.enabled));
+        Assert.True(ragdoll.force && ragdoll.force.enabled);
         NoException();
     }
 
@@ -491,5 +507,14 @@ public class BattleTests : SceneTest
         Assert.Equal(NPCStates.FlyDown, state.State);
         EngineHost.Seconds(0.2f);
         Assert.Equal(NPCStates.FlyUp, state.State);
+
+        // A plane shot down before its ship stays down when the ship goes.
+        EngineHost.Seconds(1);
+        plane.ReceiveDamage(MenuScene.MenuHealth);
+        EngineHost.Frame();
+        Find<NPCBehaviour>("Gunboat_B").ReceiveDamage(MenuScene.MenuHealth);
+        EngineHost.Frames(5);
+        Assert.Equal(NPCStates.Dead, state.State);
+        NoException();
     }
 }

@@ -191,6 +191,15 @@ public class PlacingTests : SceneTest
         Assert.Empty(Units("TeamAObjects"));
         Assert.Empty(NPCManager.Instance.TeamA_NPCManager);
         Assert.DoesNotContain(cells, Occupied);
+
+        // A release with the pointer off the window, over nothing, ends the drag: passing over a cell then places nothing.
+        EngineHost.Press(ScreenPoint(cells[0].position));
+        EngineHost.Frame();
+        EngineHost.Release(ScreenPoint(new Vector3(0, 60, 60)));
+        EngineHost.Frame();
+        EngineHost.MoveMouse(ScreenPoint(cells[1].position));
+        EngineHost.Frames(2);
+        Assert.Equal(new[] { true, false }, cells.Take(2).Select(Occupied));
         NoException();
     }
 
@@ -320,6 +329,19 @@ public class PlacingTests : SceneTest
             Assert.Equal("关卡 2", Find<Text>("InstructionForSandBox").text);
             NoException();
         }
+
+        // Cells 1 apart along z still make four columns a row.
+        EngineHost.LoadScene(1);
+        NPCManager.Instance.CellOffsetZ = 1;
+        EngineHost.Frames(3);
+        Assert.Equal(new[] { 0f, 1, 2, 3 }, Cells(NPCManager.Instance.GridA).GroupBy(c => c.localPosition.z).Select(g => g.Key).Order());
+        Assert.Equal(24, Cells(NPCManager.Instance.GridA).Length);
+        // A level scene whose manager has no grid B still gets the level's enemies.
+        EngineHost.LoadScene(1);
+        NPCManager.Instance.GridB = null;
+        EngineHost.Frames(3);
+        Assert.Equal(enemies.Length, Units("TeamBObjects").Length);
+        NoException();
     }
 
     [Fact]
@@ -335,6 +357,16 @@ public class PlacingTests : SceneTest
         Assert.False(plane.GetComponent<Rigidbody>().useGravity);
         EngineHost.Frames(20);
         Assert.Equal(cell.position.y + 10, plane.transform.position.y);
+
+        // So does one placed on grid B in sandbox.
+        Scenes.Sandbox = true;
+        LoadBattle();
+        cell = Cells(NPCManager.Instance.GridB)[5];
+        Choose("AirPanel", 0);
+        Drag(cell);
+        plane = cell.GetComponent<CellInfo>().GetObjectOccupied();
+        Assert.Equal(cell.position + new Vector3(0, 2 + 8, 0), plane.transform.position);
+        Assert.False(plane.GetComponent<Rigidbody>().useGravity);
         NoException();
     }
 

@@ -193,6 +193,13 @@ namespace UnityEngine
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
         public static float Clamp01(float v) => Clamp(v, 0, 1);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
+        /// <summary>Lerp between angles in degrees, the short way round where they wrap at 360.</summary>
+        public static float LerpAngle(float a, float b, float t)
+        {
+            float delta = ((b - a) % 360 + 360) % 360;
+            return a + (delta > 180 ? delta - 360 : delta) * Clamp01(t);
+        }
+        public static float Abs(float v) => Math.Abs(v);
         public static float Max(float a, float b) => a > b ? a : b;
         public static float Min(float a, float b) => a < b ? a : b;
 
