@@ -334,7 +334,7 @@ public class PlacingTests : SceneTest
         EngineHost.LoadScene(1);
         NPCManager.Instance.CellOffsetZ = 1;
         EngineHost.Frames(3);
-        Assert.Equal(new[] { 0f, 1, 2, 3 }, Cells(NPCManager.Instance.GridA).GroupBy(c => c.localPosition.z).Select(g => g.Key).Order());
+        Assert.Equal(new[] { 0f, 1, 2, 3 }, Cells(NPCManager.Instance.GridA).Select(c => c.localPosition.z).Distinct().Order());
         Assert.Equal(24, Cells(NPCManager.Instance.GridA).Length);
         // A level scene whose manager has no grid B still gets the level's enemies.
         EngineHost.LoadScene(1);
